@@ -418,42 +418,42 @@ namespace TriLibCore.Geometries
 			var i = 0;
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.Position))
 			{
-				result[i++] = new VertexAttributeDescriptor(VertexAttribute.Position, size: 3);
+				result[i++] = new VertexAttributeDescriptor(VertexAttribute.Position, dimension: 3);
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.Normal))
 			{
-				result[i++] = new VertexAttributeDescriptor(VertexAttribute.Normal, size: 3);
+				result[i++] = new VertexAttributeDescriptor(VertexAttribute.Normal, dimension: 3);
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.Tangent))
 			{
-				result[i++] = new VertexAttributeDescriptor(VertexAttribute.Tangent, size: 4);
+				result[i++] = new VertexAttributeDescriptor(VertexAttribute.Tangent, dimension: 4);
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.Color))
 			{
-				result[i++] = new VertexAttributeDescriptor(VertexAttribute.Color, size: 4);
+				result[i++] = new VertexAttributeDescriptor(VertexAttribute.Color, dimension: 4);
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.TexCoord0))
 			{
-				result[i++] = new VertexAttributeDescriptor(VertexAttribute.TexCoord0, size: 2);
+				result[i++] = new VertexAttributeDescriptor(VertexAttribute.TexCoord0, dimension: 2);
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.TexCoord1))
 			{
-				result[i++] = new VertexAttributeDescriptor(VertexAttribute.TexCoord1, size: 2);
+				result[i++] = new VertexAttributeDescriptor(VertexAttribute.TexCoord1, dimension: 2);
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.TexCoord2))
 			{
-				result[i++] = new VertexAttributeDescriptor(VertexAttribute.TexCoord2, size: 2);
+				result[i++] = new VertexAttributeDescriptor(VertexAttribute.TexCoord2, dimension: 2);
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.TexCoord3))
 			{
-				result[i++] = new VertexAttributeDescriptor(VertexAttribute.TexCoord3, size: 2);
+				result[i++] = new VertexAttributeDescriptor(VertexAttribute.TexCoord3, dimension: 2);
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.BlendIndices))
 			{
-				result[i++] = new VertexAttributeDescriptor(VertexAttribute.BlendWeight, size: 4);
+				result[i++] = new VertexAttributeDescriptor(VertexAttribute.BlendWeight, dimension: 4);
 				// Declared UInt32 because these slots carry int bit patterns rather than float
 				// values.
-				result[i] = new VertexAttributeDescriptor(VertexAttribute.BlendIndices, size: 4, format: VertexAttributeFormat.UInt32);
+				result[i] = new VertexAttributeDescriptor(VertexAttribute.BlendIndices, dimension: 4, format: VertexAttributeFormat.UInt32);
 			}
 			return result;
 		}
