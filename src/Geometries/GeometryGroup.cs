@@ -562,8 +562,8 @@ namespace TriLibCore.Geometries
                             MaterialIndex = geometry.MaterialIndex,
                             Index = geometriesCount + geometry.Index,
                             OriginalIndex = geometry.OriginalIndex,
-                            VertexDataIndices = new List<int>(geometry.VertexDataIndices.Count),
-                            OriginalVertexIndices = new List<int>(geometry.OriginalVertexIndices.Count)
+                            VertexDataIndices = assetLoaderContext.Options.CreateVerticesAsNativeLists ? new NativeList<int>(geometry.VertexDataIndices.Count, Allocator.Persistent) : new List<int>(geometry.VertexDataIndices.Count),
+                            OriginalVertexIndices = assetLoaderContext.Options.CreateVerticesAsNativeLists ? new NativeList<int>(geometry.OriginalVertexIndices.Count, Allocator.Persistent) : new List<int>(geometry.OriginalVertexIndices.Count)
                         };
                         // Winding is reversed, a,b,c,d to d,c,b,a and a,b,c to c,b,a, so back
                         // faces point the other way. Index counts must be multiples of 4 or 3.
@@ -672,10 +672,14 @@ namespace TriLibCore.Geometries
             }
             var k = 0;
             // Unique vertices are written over the front of VerticesData, in the order the
-            // dictionary enumerates its keys.
+            // dictionary enumerates its keys, and the rest is dropped.
             foreach (var vertexCached in verticesDataUniqueness.Keys)
             {
                 VerticesData[k++] = vertexCached;
+            }
+            while (VerticesData.Count > k)
+            {
+                VerticesData.RemoveAt(VerticesData.Count - 1);
             }
             if (assetLoaderContext.Options.ShowLoadingWarnings)
             {

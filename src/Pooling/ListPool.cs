@@ -25,7 +25,7 @@ namespace TriLibCore.Pooling
         /// <summary>
         /// Used to Sort this list.
         /// </summary>
-        public void Sort() => System.Array.Sort(Array, (a, b) => _comparer.Compare(a, b));
+        public void Sort() => System.Array.Sort(Array, 0, Count, _comparer);
         /// <summary>
         /// Used to Sort this list using a comparer.
         /// </summary>
