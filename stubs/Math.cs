@@ -22,7 +22,6 @@ namespace UnityEngine
         public bool Equals(Vector2 other) => this == other;
         public override bool Equals(object obj) => obj is Vector2 other && Equals(other);
         public override int GetHashCode() => HashCode.Combine(x, y);
-        public override string ToString() => $"({x}, {y})";
     }
 
     public struct Vector3 : IEquatable<Vector3>
@@ -40,13 +39,11 @@ namespace UnityEngine
 
         public static Vector3 zero => default;
 
-        public float magnitude => MathF.Sqrt(Dot(this, this));
-
         public Vector3 normalized
         {
             get
             {
-                var length = magnitude;
+                var length = MathF.Sqrt(Dot(this, this));
                 return length > 1E-05f ? new Vector3(x / length, y / length, z / length) : zero;
             }
         }
