@@ -55,43 +55,15 @@ namespace TriLibCore.Geometries
 
         public void Clear() => Count = 0;
 
-        public bool Contains(T item) => IndexOf(item) >= 0;
+        public bool Contains(T item) => throw new NotSupportedException();
 
-        public int IndexOf(T item)
-        {
-            for (var i = 0; i < Count; i++)
-            {
-                if (EqualityComparer<T>.Default.Equals(NativeArray[i], item))
-                {
-                    return i;
-                }
-            }
-            return -1;
-        }
+        public int IndexOf(T item) => throw new NotSupportedException();
 
-        public void CopyTo(T[] array, int arrayIndex)
-        {
-            for (var i = 0; i < Count; i++)
-            {
-                array[arrayIndex + i] = NativeArray[i];
-            }
-        }
+        public void CopyTo(T[] array, int arrayIndex) => throw new NotSupportedException();
 
-        public void Insert(int index, T item)
-        {
-            throw new NotSupportedException();
-        }
+        public void Insert(int index, T item) => throw new NotSupportedException();
 
-        public bool Remove(T item)
-        {
-            var index = IndexOf(item);
-            if (index < 0)
-            {
-                return false;
-            }
-            RemoveAt(index);
-            return true;
-        }
+        public bool Remove(T item) => throw new NotSupportedException();
 
         public void RemoveAt(int index)
         {
