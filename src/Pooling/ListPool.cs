@@ -265,7 +265,7 @@ namespace TriLibCore.Pooling
                 {
                     Array[index++] = enumerator.Current;
                 }
-                Count = count;
+                Count = index;
                 _capacity = Array.Length;
             }
             _comparer = Comparer<T>.Default;

@@ -33,6 +33,7 @@ namespace Core.Tests
 
             list.Dispose();
             Assert.Empty(list);
+            Assert.Equal(new[] { 1, 2 }, new ListPool<int>(new[] { 1, 2 }, 5));
         }
 
         [Fact]
