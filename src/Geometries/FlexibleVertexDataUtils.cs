@@ -286,11 +286,14 @@ namespace TriLibCore.Geometries
                     geometryGroup29.SetVertexAttributes(vertexAttributes);
                     geometryGroup29.SetFloatAttributesCount(floatCount);
                     return geometryGroup29;
+                case 30:
+                    var geometryGroup30 = new GeometryGroup<FlexibleVertexData30>();
+                    geometryGroup30.SetVertexAttributes(vertexAttributes);
+                    geometryGroup30.SetFloatAttributesCount(floatCount);
+                    return geometryGroup30;
             }
-            // Only counts 1 to 29 reach a return. A count of 0, a negative count or any count of
-            // 30 or more ends here, so the enabled attributes must fit in 29 floats. For example,
-            // position, normal, tangent, color, UV0 and bone weights come to 3+3+4+4+2+8 = 24 and
-            // fit.
+            // Only counts 1 to 30 reach a return, 30 being every attribute enabled. A count of 0,
+            // a negative count or any count above 30 ends here.
             throw new Exception("Float count is too high to build a suitable Flexible Geometry Group");
         }
 
@@ -318,7 +321,7 @@ namespace TriLibCore.Geometries
             // zero weights and zero indices.
             var floatAttributesCount = geometryGroup.GetFloatAttributesCount();
             // This switch must use the same count the group was built with, so that the vertex
-            // type created here matches the T of GeometryGroup<T>. A count outside 1 to 29 matches
+            // type created here matches the T of GeometryGroup<T>. A count outside 1 to 30 matches
             // no case: nothing is added and nothing is thrown, so the call returns as if it had
             // succeeded.
             switch (floatAttributesCount)
@@ -700,9 +703,6 @@ namespace TriLibCore.Geometries
                     flexibleVertexData28.SetBoneWeight(boneWeight, geometryGroup);
                     geometry.AddVertex(assetLoaderContext, vertexIndex, flexibleVertexData28);
                     break;
-                // This is the largest vertex type the switch can build. It must stay in step with
-                // case 29 in BuildFlexibleGeometryGroup, or a group built there would add no
-                // vertices here.
                 case 29:
                     var flexibleVertexData29 = new FlexibleVertexData29();
                     flexibleVertexData29.SetPosition(position, geometryGroup);
@@ -715,6 +715,22 @@ namespace TriLibCore.Geometries
                     flexibleVertexData29.SetUV4(uv3, geometryGroup);
                     flexibleVertexData29.SetBoneWeight(boneWeight, geometryGroup);
                     geometry.AddVertex(assetLoaderContext, vertexIndex, flexibleVertexData29);
+                    break;
+                // This is the largest vertex type the switch can build. It must stay in step with
+                // case 30 in BuildFlexibleGeometryGroup, or a group built there would add no
+                // vertices here.
+                case 30:
+                    var flexibleVertexData30 = new FlexibleVertexData30();
+                    flexibleVertexData30.SetPosition(position, geometryGroup);
+                    flexibleVertexData30.SetNormal(normal, geometryGroup);
+                    flexibleVertexData30.SetTangent(tangent, geometryGroup);
+                    flexibleVertexData30.SetColor(color, geometryGroup);
+                    flexibleVertexData30.SetUV1(uv0, geometryGroup);
+                    flexibleVertexData30.SetUV2(uv1, geometryGroup);
+                    flexibleVertexData30.SetUV3(uv2, geometryGroup);
+                    flexibleVertexData30.SetUV4(uv3, geometryGroup);
+                    flexibleVertexData30.SetBoneWeight(boneWeight, geometryGroup);
+                    geometry.AddVertex(assetLoaderContext, vertexIndex, flexibleVertexData30);
                     break;
             }
         }

@@ -593,7 +593,8 @@ namespace TriLibCore.Geometries
                                 newGeometry.OriginalVertexIndices.Add(max + geometry.OriginalVertexIndices[j]);
                             }
                         }
-                        GeometriesData.Add(newGeometry.Index, newGeometry);
+                        // Back faces are keyed below every material key, so none takes a front key.
+                        GeometriesData.Add(int.MinValue + newGeometry.Index, newGeometry);
                     }
                     if (BlendShapeKeys != null)
                     {
@@ -724,11 +725,11 @@ namespace TriLibCore.Geometries
                     vertices[index] = blendShapeKey.Vertices[blendShapeVertexIndex];
                     if (assetLoaderContext.Options.ImportBlendShapeNormals)
                     {
-                        if (normals != null)
+                        if (blendShapeKey.Normals != null)
                         {
                             normals[index] = blendShapeKey.Normals[blendShapeVertexIndex];
                         }
-                        if (tangents != null)
+                        if (blendShapeKey.Tangents != null)
                         {
                             tangents[index] = blendShapeKey.Tangents[blendShapeVertexIndex];
                         }

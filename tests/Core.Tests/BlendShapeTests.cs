@@ -76,6 +76,11 @@ namespace Core.Tests
             var normals = new Vector3[6];
             mesh.GetBlendShapeFrameVertices(0, 0, new Vector3[6], normals, new Vector3[6]);
             Assert.Equal(new Vector3(0, -1, -1), normals[1]);
+
+            context.Options.ImportBlendShapeNormals = true;
+            var imported = Square(context, Vector3.zero);
+            imported.BlendShapeKeys = new List<IBlendShapeKey> { key };
+            Assert.Equal(1, imported.GenerateMesh(context).blendShapeCount);
         }
 
         [Fact]

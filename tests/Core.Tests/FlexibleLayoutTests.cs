@@ -25,7 +25,7 @@ namespace Core.Tests
             (VertexAttribute.BlendWeight, 8)
         };
 
-        public static IEnumerable<object[]> FloatCounts(int first) => Enumerable.Range(first, 30 - first).Select(count => new object[] { count });
+        public static IEnumerable<object[]> FloatCounts(int first) => Enumerable.Range(first, 31 - first).Select(count => new object[] { count });
 
         internal static IVertexData Vertex(IGeometryGroup group, int index)
         {
@@ -65,7 +65,10 @@ namespace Core.Tests
         [Fact]
         public void FloatCountWithoutAVertexTypeThrows()
         {
-            Assert.ThrowsAny<Exception>(() => FlexibleVertexDataUtils.BuildFlexibleGeometryGroup(new Dictionary<VertexAttribute, int>(), 30));
+            var attributes = FlexibleVertexDataUtils.BuildVertexAttributesDictionary(TestMesh.Context(), out var floatCount, true, true, true, true, true, true, true, true, true);
+            Assert.Equal(30, floatCount);
+            Assert.IsType<GeometryGroup<FlexibleVertexData30>>(FlexibleVertexDataUtils.BuildFlexibleGeometryGroup(attributes, floatCount));
+            Assert.ThrowsAny<Exception>(() => FlexibleVertexDataUtils.BuildFlexibleGeometryGroup(new Dictionary<VertexAttribute, int>(), 31));
         }
 
         [Theory]

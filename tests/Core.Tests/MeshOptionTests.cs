@@ -30,6 +30,11 @@ namespace Core.Tests
             Assert.Equal(new[] { 9, 8, 7 }, mesh.GetIndices(2));
             Assert.Equal(new[] { 13, 12, 11, 10 }, mesh.GetIndices(3));
             Assert.Equal(Enumerable.Repeat(Up, 7).Concat(Enumerable.Repeat(-Up, 7)), group.NormalsStream);
+
+            var fromMaterialOne = TestMesh.Group(context);
+            TestMesh.AddFace(fromMaterialOne, context, 1, 0, Up, new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0));
+            TestMesh.AddFace(fromMaterialOne, context, 2, 3, Up, new Vector3(0, 0, 1), new Vector3(1, 0, 1), new Vector3(0, 1, 1));
+            Assert.Equal(4, fromMaterialOne.GenerateMesh(context).subMeshCount);
         }
 
         [Theory]
