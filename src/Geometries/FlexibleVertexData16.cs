@@ -460,9 +460,9 @@ namespace TriLibCore.Geometries
             // positive and negative zero differ.
             for (var i = 0; i < Length; i++)
             {
-                var d0 = this[i];
-                var d1 = other[i];
-                if (i >= other.Length || *(int*)&d0 != *(int*)&d1)
+                var value = this[i];
+                var otherValue = other[i];
+                if (i >= other.Length || *(int*)&value != *(int*)&otherValue)
                 {
                     return false;
                 }

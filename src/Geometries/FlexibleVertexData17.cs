@@ -462,10 +462,10 @@ namespace TriLibCore.Geometries
 				// other.Length is also 17 for this type, so the else branch is never taken.
 				if (i < other.Length)
 				{
-					var ov = this[i];
-					var ovother = other[i];
+					var value = this[i];
+					var otherValue = other[i];
 					// ReSharper disable once CompareOfFloatsByEqualityOperator
-					if (*((int*)&ov) != *((int*)&ovother))
+					if (*((int*)&value) != *((int*)&otherValue))
 					{
 						return false;
 					}

@@ -459,10 +459,10 @@ namespace TriLibCore.Geometries
 			{
 				if (i < other.Length)
 				{
-					var ov = this[i];
-					var ovother = other[i];
+					var value = this[i];
+					var otherValue = other[i];
 					// ReSharper disable once CompareOfFloatsByEqualityOperator
-					if (*((int*)&ov) != *((int*)&ovother))
+					if (*((int*)&value) != *((int*)&otherValue))
 					{
 						return false;
 					}

@@ -170,83 +170,83 @@ namespace TriLibCore.Geometries
 		/// </summary>
 		public void SetPosition(Vector3 value, IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.Position, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.Position, out offset))
 			{
 				// Slots are written in order starting at the mapped offset, so position uses slots
-				// num to num+2.
-				this[num++] = value.x;
-				this[num++] = value.y;
-				this[num++] = value.z;
+				// offset to offset+2.
+				this[offset++] = value.x;
+				this[offset++] = value.y;
+				this[offset++] = value.z;
 			}
 		}
 		public Vector3 GetPosition(IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.Position, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.Position, out offset))
 			{
 				// C# evaluates arguments left to right, so the post-increments read x, y and z
 				// from consecutive slots.
-				return new Vector3(this[num++], this[num++], this[num++]);
+				return new Vector3(this[offset++], this[offset++], this[offset++]);
 			}
 			return default(Vector3);
 		}
 		public void SetNormal(Vector3 value, IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.Normal, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.Normal, out offset))
 			{
-				this[num++] = value.x;
-				this[num++] = value.y;
-				this[num++] = value.z;
+				this[offset++] = value.x;
+				this[offset++] = value.y;
+				this[offset++] = value.z;
 			}
 		}
 		public Vector3 GetNormal(IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.Normal, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.Normal, out offset))
 			{
-				return new Vector3(this[num++], this[num++], this[num++]);
+				return new Vector3(this[offset++], this[offset++], this[offset++]);
 			}
 			return default(Vector3);
 		}
 		public void SetTangent(Vector4 value, IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.Tangent, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.Tangent, out offset))
 			{
-				this[num++] = value.x;
-				this[num++] = value.y;
-				this[num++] = value.z;
-				this[num++] = value.w;
+				this[offset++] = value.x;
+				this[offset++] = value.y;
+				this[offset++] = value.z;
+				this[offset++] = value.w;
 			}
 		}
 		public Vector4 GetTangent(IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.Tangent, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.Tangent, out offset))
 			{
-				return new Vector4(this[num++], this[num++], this[num++], this[num++]);
+				return new Vector4(this[offset++], this[offset++], this[offset++], this[offset++]);
 			}
 			return default(Vector4);
 		}
 		public void SetColor(Color value, IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.Color, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.Color, out offset))
 			{
-				this[num++] = value.r;
-				this[num++] = value.g;
-				this[num++] = value.b;
-				this[num++] = value.a;
+				this[offset++] = value.r;
+				this[offset++] = value.g;
+				this[offset++] = value.b;
+				this[offset++] = value.a;
 			}
 		}
 		public Color GetColor(IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.Color, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.Color, out offset))
 			{
-				return new Color(this[num++], this[num++], this[num++], this[num++]);
+				return new Color(this[offset++], this[offset++], this[offset++], this[offset++]);
 			}
 			return default(Color);
 		}
@@ -255,121 +255,121 @@ namespace TriLibCore.Geometries
 		/// </summary>
 		public void SetUV1(Vector2 value, IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.TexCoord0, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.TexCoord0, out offset))
 			{
-				this[num++] = value.x;
-				this[num++] = value.y;
+				this[offset++] = value.x;
+				this[offset++] = value.y;
 			}
 		}
 		public Vector2 GetUV1(IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.TexCoord0, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.TexCoord0, out offset))
 			{
-				return new Vector2(this[num++], this[num++]);
+				return new Vector2(this[offset++], this[offset++]);
 			}
 			return default(Vector2);
 		}
 		public void SetUV2(Vector2 value, IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.TexCoord1, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.TexCoord1, out offset))
 			{
-				this[num++] = value.x;
-				this[num++] = value.y;
+				this[offset++] = value.x;
+				this[offset++] = value.y;
 			}
 		}
 		public Vector2 GetUV2(IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.TexCoord1, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.TexCoord1, out offset))
 			{
-				return new Vector2(this[num++], this[num++]);
+				return new Vector2(this[offset++], this[offset++]);
 			}
 			return default(Vector2);
 		}
 		public void SetUV3(Vector2 value, IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.TexCoord2, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.TexCoord2, out offset))
 			{
-				this[num++] = value.x;
-				this[num++] = value.y;
+				this[offset++] = value.x;
+				this[offset++] = value.y;
 			}
 		}
 		public Vector2 GetUV3(IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.TexCoord2, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.TexCoord2, out offset))
 			{
-				return new Vector2(this[num++], this[num++]);
+				return new Vector2(this[offset++], this[offset++]);
 			}
 			return default(Vector2);
 		}
 		public void SetUV4(Vector2 value, IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.TexCoord3, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.TexCoord3, out offset))
 			{
-				this[num++] = value.x;
-				this[num++] = value.y;
+				this[offset++] = value.x;
+				this[offset++] = value.y;
 			}
 		}
 		public Vector2 GetUV4(IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.TexCoord3, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.TexCoord3, out offset))
 			{
-				return new Vector2(this[num++], this[num++]);
+				return new Vector2(this[offset++], this[offset++]);
 			}
 			return default(Vector2);
 		}
 		public unsafe void SetBoneWeight(BoneWeight value, IGeometryGroup geometryGroup)
 		{
-			int num;
+			int offset;
 			// Writes eight consecutive slots, four weights then four index bit patterns, starting
 			// at the offset stored under BlendWeight, while GetLayout and GetUsesBoneWeight test
 			// for BlendIndices instead.
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.BlendWeight, out num))
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.BlendWeight, out offset))
 			{
-				this[num++] = value.weight0;
-				this[num++] = value.weight1;
-				this[num++] = value.weight2;
-				this[num++] = value.weight3;
-				int boneIndex = value.boneIndex0;
-				int boneIndex2 = value.boneIndex1;
-				int boneIndex3 = value.boneIndex2;
-				int boneIndex4 = value.boneIndex3;
+				this[offset++] = value.weight0;
+				this[offset++] = value.weight1;
+				this[offset++] = value.weight2;
+				this[offset++] = value.weight3;
+				int boneIndex0 = value.boneIndex0;
+				int boneIndex1 = value.boneIndex1;
+				int boneIndex2 = value.boneIndex2;
+				int boneIndex3 = value.boneIndex3;
 				// Bone indices are stored by copying their int bits into float slots, not by
 				// numeric conversion, so every index survives exactly; casting to float instead
 				// would change the bits that GetBoneWeight reads back.
-				this[num++] = *(float*)(&boneIndex);
-				this[num++] = *(float*)(&boneIndex2);
-				this[num++] = *(float*)(&boneIndex3);
-				this[num++] = *(float*)(&boneIndex4);
+				this[offset++] = *(float*)(&boneIndex0);
+				this[offset++] = *(float*)(&boneIndex1);
+				this[offset++] = *(float*)(&boneIndex2);
+				this[offset++] = *(float*)(&boneIndex3);
 			}
 		}
 		public unsafe BoneWeight GetBoneWeight(IGeometryGroup geometryGroup)
 		{
-			int num;
-			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.BlendWeight, out num))
+			int offset;
+			if (geometryGroup.GetVertexAttributes().TryGetValue(VertexAttribute.BlendWeight, out offset))
 			{
 				BoneWeight result = default(BoneWeight);
-				result.weight0 = this[num++];
-				result.weight1 = this[num++];
-				result.weight2 = this[num++];
-				result.weight3 = this[num++];
-				float num2 = this[num++];
-				float num3 = this[num++];
-				float num4 = this[num++];
-				float num5 = this[num++];
+				result.weight0 = this[offset++];
+				result.weight1 = this[offset++];
+				result.weight2 = this[offset++];
+				result.weight3 = this[offset++];
+				float boneIndex0 = this[offset++];
+				float boneIndex1 = this[offset++];
+				float boneIndex2 = this[offset++];
+				float boneIndex3 = this[offset++];
 				// Reverses the bit copy in SetBoneWeight, reading each float slot back as the int
 				// it was written from.
-				result.boneIndex0 = *(int*)(&num2);
-				result.boneIndex1 = *(int*)(&num3);
-				result.boneIndex2 = *(int*)(&num4);
-				result.boneIndex3 = *(int*)(&num5);
+				result.boneIndex0 = *(int*)(&boneIndex0);
+				result.boneIndex1 = *(int*)(&boneIndex1);
+				result.boneIndex2 = *(int*)(&boneIndex2);
+				result.boneIndex3 = *(int*)(&boneIndex3);
 				return result;
 			}
 			return default(BoneWeight);
@@ -387,88 +387,88 @@ namespace TriLibCore.Geometries
 		{
 			// First pass counts entries so the array is sized exactly; for example position,
 			// normal and TexCoord0 with bone data give 3 + 2 = 5 descriptors.
-			int num = 0;
+			int descriptorCount = 0;
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.Position))
 			{
-				num++;
+				descriptorCount++;
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.Normal))
 			{
-				num++;
+				descriptorCount++;
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.Tangent))
 			{
-				num++;
+				descriptorCount++;
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.Color))
 			{
-				num++;
+				descriptorCount++;
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.TexCoord0))
 			{
-				num++;
+				descriptorCount++;
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.TexCoord1))
 			{
-				num++;
+				descriptorCount++;
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.TexCoord2))
 			{
-				num++;
+				descriptorCount++;
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.TexCoord3))
 			{
-				num++;
+				descriptorCount++;
 			}
 			// Bone data needs two entries in the layout, weights and indices, so this adds 2 where
 			// every other attribute adds 1.
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.BlendIndices))
 			{
-				num += 2;
+				descriptorCount += 2;
 			}
-			VertexAttributeDescriptor[] array = new VertexAttributeDescriptor[num];
-			int num2 = 0;
+			VertexAttributeDescriptor[] array = new VertexAttributeDescriptor[descriptorCount];
+			int descriptorIndex = 0;
 			// Second pass fills entries in the same order as the first pass counts them, so the
 			// two passes must stay in step.
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.Position))
 			{
-				array[num2++] = new VertexAttributeDescriptor(VertexAttribute.Position, VertexAttributeFormat.Float32, 3, 0);
+				array[descriptorIndex++] = new VertexAttributeDescriptor(VertexAttribute.Position, VertexAttributeFormat.Float32, 3, 0);
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.Normal))
 			{
-				array[num2++] = new VertexAttributeDescriptor(VertexAttribute.Normal, VertexAttributeFormat.Float32, 3, 0);
+				array[descriptorIndex++] = new VertexAttributeDescriptor(VertexAttribute.Normal, VertexAttributeFormat.Float32, 3, 0);
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.Tangent))
 			{
-				array[num2++] = new VertexAttributeDescriptor(VertexAttribute.Tangent, VertexAttributeFormat.Float32, 4, 0);
+				array[descriptorIndex++] = new VertexAttributeDescriptor(VertexAttribute.Tangent, VertexAttributeFormat.Float32, 4, 0);
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.Color))
 			{
-				array[num2++] = new VertexAttributeDescriptor(VertexAttribute.Color, VertexAttributeFormat.Float32, 4, 0);
+				array[descriptorIndex++] = new VertexAttributeDescriptor(VertexAttribute.Color, VertexAttributeFormat.Float32, 4, 0);
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.TexCoord0))
 			{
-				array[num2++] = new VertexAttributeDescriptor(VertexAttribute.TexCoord0, VertexAttributeFormat.Float32, 2, 0);
+				array[descriptorIndex++] = new VertexAttributeDescriptor(VertexAttribute.TexCoord0, VertexAttributeFormat.Float32, 2, 0);
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.TexCoord1))
 			{
-				array[num2++] = new VertexAttributeDescriptor(VertexAttribute.TexCoord1, VertexAttributeFormat.Float32, 2, 0);
+				array[descriptorIndex++] = new VertexAttributeDescriptor(VertexAttribute.TexCoord1, VertexAttributeFormat.Float32, 2, 0);
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.TexCoord2))
 			{
-				array[num2++] = new VertexAttributeDescriptor(VertexAttribute.TexCoord2, VertexAttributeFormat.Float32, 2, 0);
+				array[descriptorIndex++] = new VertexAttributeDescriptor(VertexAttribute.TexCoord2, VertexAttributeFormat.Float32, 2, 0);
 			}
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.TexCoord3))
 			{
-				array[num2++] = new VertexAttributeDescriptor(VertexAttribute.TexCoord3, VertexAttributeFormat.Float32, 2, 0);
+				array[descriptorIndex++] = new VertexAttributeDescriptor(VertexAttribute.TexCoord3, VertexAttributeFormat.Float32, 2, 0);
 			}
 			// Bone data takes two descriptors: four float weights followed by four UInt32 indices,
 			// which read the index slots as the raw int bits written by SetBoneWeight.
 			if (geometryGroup.GetVertexAttributes().ContainsKey(VertexAttribute.BlendIndices))
 			{
-				array[num2++] = new VertexAttributeDescriptor(VertexAttribute.BlendWeight, VertexAttributeFormat.Float32, 4, 0);
+				array[descriptorIndex++] = new VertexAttributeDescriptor(VertexAttribute.BlendWeight, VertexAttributeFormat.Float32, 4, 0);
 				// No increment here because this is the final entry.
-				array[num2] = new VertexAttributeDescriptor(VertexAttribute.BlendIndices, VertexAttributeFormat.UInt32, 4, 0);
+				array[descriptorIndex] = new VertexAttributeDescriptor(VertexAttribute.BlendIndices, VertexAttributeFormat.UInt32, 4, 0);
 			}
 			return array;
 		}
@@ -480,11 +480,11 @@ namespace TriLibCore.Geometries
 		{
 			for (int i = 0; i < this.Length; i++)
 			{
-				float num = this[i];
-				float num2 = other[i];
+				float value = this[i];
+				float otherValue = other[i];
 				// The index already succeeded on other above, and both lengths are always 25, so
 				// this bound test never fails.
-				if (i >= other.Length || *(int*)(&num) != *(int*)(&num2))
+				if (i >= other.Length || *(int*)(&value) != *(int*)(&otherValue))
 				{
 					return false;
 				}
@@ -498,12 +498,12 @@ namespace TriLibCore.Geometries
 		/// </summary>
 		public override int GetHashCode()
 		{
-			int num = this[0].GetHashCode();
+			int hashCode = this[0].GetHashCode();
 			for (int i = 1; i < this.Length; i++)
 			{
-				num = (num * 397 ^ this[i].GetHashCode());
+				hashCode = (hashCode * 397 ^ this[i].GetHashCode());
 			}
-			return num;
+			return hashCode;
 		}
 	}
 }

@@ -382,17 +382,17 @@ namespace TriLibCore.Geometries
                 this[startIndex + 1] = value.weight1;
                 this[startIndex + 2] = value.weight2;
                 this[startIndex + 3] = value.weight3;
-                var intTemp0 = value.boneIndex0;
-                var intTemp1 = value.boneIndex1;
-                var intTemp2 = value.boneIndex2;
-                var intTemp3 = value.boneIndex3;
+                var boneIndex0 = value.boneIndex0;
+                var boneIndex1 = value.boneIndex1;
+                var boneIndex2 = value.boneIndex2;
+                var boneIndex3 = value.boneIndex3;
                 // The int's bits are copied into the float slot unchanged, so index 5 is stored as
                 // the float whose bits are 0x00000005, a tiny denormal, and not as 5.0f. Any code
                 // that does arithmetic on or normalises these slots will corrupt the indices.
-                this[startIndex + 4] = *((float*)&intTemp0);
-                this[startIndex + 5] = *((float*)&intTemp1);
-                this[startIndex + 6] = *((float*)&intTemp2);
-                this[startIndex + 7] = *((float*)&intTemp3);
+                this[startIndex + 4] = *((float*)&boneIndex0);
+                this[startIndex + 5] = *((float*)&boneIndex1);
+                this[startIndex + 6] = *((float*)&boneIndex2);
+                this[startIndex + 7] = *((float*)&boneIndex3);
             }
         }
 
@@ -407,18 +407,18 @@ namespace TriLibCore.Geometries
                     weight2 = this[startIndex + 2],
                     weight3 = this[startIndex + 3]
                 };
-                var val0 = this[startIndex + 4];
-                var val1 = this[startIndex + 5];
-                var val2 = this[startIndex + 6];
-                var val3 = this[startIndex + 7];
-                boneWeight.boneIndex0 = *((int*) &val0);
+                var boneIndex0 = this[startIndex + 4];
+                var boneIndex1 = this[startIndex + 5];
+                var boneIndex2 = this[startIndex + 6];
+                var boneIndex3 = this[startIndex + 7];
+                boneWeight.boneIndex0 = *((int*) &boneIndex0);
                 // Each bone index is stored as the raw bit pattern of an int inside a float slot,
                 // and it is read back here by reinterpreting those bits, not by numeric
                 // conversion. A cast such as (float)index would round large indices and break this
                 // round trip, so both directions must keep using pointer reinterpretation.
-                boneWeight.boneIndex1 = *((int*) &val1);
-                boneWeight.boneIndex2 = *((int*) &val2);
-                boneWeight.boneIndex3 = *((int*) &val3);
+                boneWeight.boneIndex1 = *((int*) &boneIndex1);
+                boneWeight.boneIndex2 = *((int*) &boneIndex2);
+                boneWeight.boneIndex3 = *((int*) &boneIndex3);
                 return boneWeight;
             }
             return default(BoneWeight);
@@ -532,13 +532,13 @@ namespace TriLibCore.Geometries
         {
             for (var i = 0; i < Length; i++)
             {
-                var val0 = this[i];
-                var val1 = other[i];
+                var value = this[i];
+                var otherValue = other[i];
                 // Values are compared by their bit patterns rather than with float equality. This
                 // makes NaN equal to itself and treats 0.0 and -0.0 as different, and it is the
                 // comparison that keeps the bone index bits exact. The i >= other.Length check
                 // never fires, because both lengths are 26.
-                if (i >= other.Length || *((int*) &val0) != *((int*) &val1))
+                if (i >= other.Length || *((int*) &value) != *((int*) &otherValue))
                 {
                     return false;
                 }

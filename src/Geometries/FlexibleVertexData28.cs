@@ -385,7 +385,7 @@ namespace TriLibCore.Geometries
                 this[currentIndex++] = value.weight1;
                 this[currentIndex++] = value.weight2;
                 this[currentIndex++] = value.weight3;
-                var bonesIndex0 = value.boneIndex0;
+                var boneIndex0 = value.boneIndex0;
                 var boneIndex1 = value.boneIndex1;
                 var boneIndex2 = value.boneIndex2;
                 var boneIndex3 = value.boneIndex3;
@@ -393,7 +393,7 @@ namespace TriLibCore.Geometries
                 // copied into the slot unchanged instead of converted. GetBoneWeight reverses this
                 // with the same reinterpretation. A numeric cast in either direction would corrupt
                 // the indices.
-                this[currentIndex++] = *(float*)&bonesIndex0;
+                this[currentIndex++] = *(float*)&boneIndex0;
                 this[currentIndex++] = *(float*)&boneIndex1;
                 this[currentIndex++] = *(float*)&boneIndex2;
                 this[currentIndex++] = *(float*)&boneIndex3;
@@ -409,14 +409,14 @@ namespace TriLibCore.Geometries
                 boneWeight.weight1 = this[currentIndex++];
                 boneWeight.weight2 = this[currentIndex++];
                 boneWeight.weight3 = this[currentIndex++];
-                var bonesIndex0 = this[currentIndex++];
+                var boneIndex0 = this[currentIndex++];
                 var boneIndex1 = this[currentIndex++];
                 var boneIndex2 = this[currentIndex++];
                 var boneIndex3 = this[currentIndex++];
                 // Reinterprets the stored bits as an int. This undoes the bit copy made by
                 // SetBoneWeight, so the exact original index comes back even when the bits read as
                 // a NaN or denormal float.
-                boneWeight.boneIndex0 = *(int*)&bonesIndex0;
+                boneWeight.boneIndex0 = *(int*)&boneIndex0;
                 boneWeight.boneIndex1 = *(int*)&boneIndex1;
                 boneWeight.boneIndex2 = *(int*)&boneIndex2;
                 boneWeight.boneIndex3 = *(int*)&boneIndex3;

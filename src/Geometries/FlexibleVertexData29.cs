@@ -449,17 +449,17 @@ namespace TriLibCore.Geometries
                 this[arrayIndex++] = value.weight1;
                 this[arrayIndex++] = value.weight2;
                 this[arrayIndex++] = value.weight3;
-                var t0 = value.boneIndex0;
-                var t1 = value.boneIndex1;
-                var t2 = value.boneIndex2;
-                var t3 = value.boneIndex3;
+                var boneIndex0 = value.boneIndex0;
+                var boneIndex1 = value.boneIndex1;
+                var boneIndex2 = value.boneIndex2;
+                var boneIndex3 = value.boneIndex3;
                 // Bone indices are ints stored bit for bit in float slots, not converted by value,
                 // so index 5 keeps its exact bits and comes back as 5 in the getter; a numeric
                 // cast would lose that round trip.
-                this[arrayIndex++] = *(float*)&t0;
-                this[arrayIndex++] = *(float*)&t1;
-                this[arrayIndex++] = *(float*)&t2;
-                this[arrayIndex++] = *(float*)&t3;
+                this[arrayIndex++] = *(float*)&boneIndex0;
+                this[arrayIndex++] = *(float*)&boneIndex1;
+                this[arrayIndex++] = *(float*)&boneIndex2;
+                this[arrayIndex++] = *(float*)&boneIndex3;
             }
         }
 
@@ -477,16 +477,16 @@ namespace TriLibCore.Geometries
                 result.weight1 = this[arrayIndex++];
                 result.weight2 = this[arrayIndex++];
                 result.weight3 = this[arrayIndex++];
-                var t0 = this[arrayIndex++];
-                var t1 = this[arrayIndex++];
-                var t2 = this[arrayIndex++];
-                var t3 = this[arrayIndex++];
+                var boneIndex0 = this[arrayIndex++];
+                var boneIndex1 = this[arrayIndex++];
+                var boneIndex2 = this[arrayIndex++];
+                var boneIndex3 = this[arrayIndex++];
                 // The float bits are read back as ints, undoing the reinterpretation in
                 // SetBoneWeight; they are never treated as numeric floats in between.
-                result.boneIndex0 = *(int*)&t0;
-                result.boneIndex1 = *(int*)&t1;
-                result.boneIndex2 = *(int*)&t2;
-                result.boneIndex3 = *(int*)&t3;
+                result.boneIndex0 = *(int*)&boneIndex0;
+                result.boneIndex1 = *(int*)&boneIndex1;
+                result.boneIndex2 = *(int*)&boneIndex2;
+                result.boneIndex3 = *(int*)&boneIndex3;
                 return result;
             }
             return new BoneWeight();

@@ -528,9 +528,9 @@ namespace TriLibCore.Geometries
             // -0.0, unlike the == operator on floats.
             for (var i = 0; i < Length; i++)
             {
-                var otherData = this[i];
-                var otherOtherData = other[i];
-                if (i >= other.Length || *(int*)&otherData != *(int*)&otherOtherData) //Compares the data value binaries.
+                var value = this[i];
+                var otherValue = other[i];
+                if (i >= other.Length || *(int*)&value != *(int*)&otherValue) //Compares the data value binaries.
                 {
                     return false;
                 }
