@@ -124,8 +124,7 @@ namespace TriLibCore.Geometries
                 // once InitialMeshSetup has run.
                 for (var i = 0; i < VerticesData.Count; i++)
                 {
-                    TVertexData vertexData = VerticesData[i];
-                    yield return vertexData.GetPosition(this);
+                    yield return VerticesData[i].GetPosition(this);
                 }
             }
         }
@@ -138,8 +137,7 @@ namespace TriLibCore.Geometries
             {
                 for (var i = 0; i < VerticesData.Count; i++)
                 {
-                    TVertexData vertexData = VerticesData[i];
-                    yield return vertexData.GetNormal(this);
+                    yield return VerticesData[i].GetNormal(this);
                 }
             }
         }
@@ -891,14 +889,14 @@ namespace TriLibCore.Geometries
             var vertices = new List<Vector3>(this.VerticesData.Count);
             var indexMap = new Dictionary<int, int>(this.VerticesData.Count);
             var vertexIndex = 0;
-            foreach(var originalVertice in baseGeometryGroup.VerticesStream)
+            foreach(var originalVertex in baseGeometryGroup.VerticesStream)
             {
                 var originalIndex = originalVertexIndices[vertexIndex];
                 // Only the first vertex per original index is stored, and IndexMap points that
                 // original index at its position in the delta list.
                 if(!indexMap.ContainsKey(originalIndex))
                 {
-                    vertices.Add(this.VerticesData[vertexIndex].GetPosition(this) - originalVertice);
+                    vertices.Add(this.VerticesData[vertexIndex].GetPosition(this) - originalVertex);
                     indexMap.Add(originalIndex, indexMap.Count);
                 }
                 vertexIndex++;

@@ -350,9 +350,8 @@ namespace TriLibCore.Geometries
         {
             // Null, or a boxed vertex of another struct type, is always unequal, even when all the
             // attributes both types hold are identical.
-            if (obj is PositionNormalColorUV1UV2VertexData)
+            if (obj is PositionNormalColorUV1UV2VertexData vertexData)
             {
-                var vertexData = (PositionNormalColorUV1UV2VertexData)obj;
                 return Equals(vertexData);
             }
 

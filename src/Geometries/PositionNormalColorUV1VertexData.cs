@@ -339,9 +339,8 @@ namespace TriLibCore.Geometries
         {
             // Null, or a boxed vertex of another struct type, is never equal, even if every shared
             // attribute matches.
-            if (obj is PositionNormalColorUV1VertexData)
+            if (obj is PositionNormalColorUV1VertexData vertexData)
             {
-                var vertexData = (PositionNormalColorUV1VertexData)obj;
                 return Equals(vertexData);
             }
 

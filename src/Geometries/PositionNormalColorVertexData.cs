@@ -328,9 +328,8 @@ namespace TriLibCore.Geometries
         {
             // Null, or a boxed vertex of a different struct type, always compares unequal, even
             // with identical attribute values.
-            if (obj is PositionNormalColorVertexData)
+            if (obj is PositionNormalColorVertexData vertexData)
             {
-                var vertexData = (PositionNormalColorVertexData)obj;
                 return Equals(vertexData);
             }
 

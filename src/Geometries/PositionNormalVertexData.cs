@@ -327,9 +327,8 @@ namespace TriLibCore.Geometries
         {
             // Null, or a boxed vertex of another type, is never equal, even when it holds the same
             // position, normal and tangent.
-            if (obj is PositionNormalVertexData)
+            if (obj is PositionNormalVertexData vertexData)
             {
-                var vertexData = (PositionNormalVertexData)obj;
                 return Equals(vertexData);
             }
 

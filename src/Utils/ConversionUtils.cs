@@ -15,22 +15,22 @@ namespace TriLibCore.Utils
 		/// <summary>
 		/// A <see cref="Vector2"/> bypass <see cref="Func{T, TResult}"/>.
 		/// </summary>
-		private static readonly Func<Vector2, Vector2> vector2ByPass = Vector2Bypass;
+		private static readonly Func<Vector2, Vector2> vector2Bypass = Vector2Bypass;
 
 		/// <summary>
 		/// A <see cref="Vector3"/> bypass <see cref="Func{T, TResult}"/>.
 		/// </summary>
-		private static readonly Func<Vector3, Vector3> vector3ByPass = Vector3Bypass;
+		private static readonly Func<Vector3, Vector3> vector3Bypass = Vector3Bypass;
 
 		/// <summary>
 		/// A <see cref="Vector4"/> bypass <see cref="Func{T, TResult}"/>.
 		/// </summary>
-		private static readonly Func<Vector4, Vector4> vector4ByPass = Vector4Bypass;
+		private static readonly Func<Vector4, Vector4> vector4Bypass = Vector4Bypass;
 
 		/// <summary>
 		/// A <see cref="Vector4Int"/> bypass <see cref="Func{T, TResult}"/>.
 		/// </summary>
-		private static readonly Func<Vector4Int, Vector4Int> vector4IntByPass = Vector4IntBypass;
+		private static readonly Func<Vector4Int, Vector4Int> vector4IntBypass = Vector4IntBypass;
 
 		/// <summary>
 		/// A <see cref="Quaternion"/> bypass <see cref="Func{T, TResult}"/>.
@@ -45,7 +45,7 @@ namespace TriLibCore.Utils
 		/// <summary>
 		/// A <see cref="Matrix4x4"/> bypass <see cref="Func{T, TResult}"/>.
 		/// </summary>
-		private static readonly Func<Matrix4x4, Matrix4x4> matrixByPass = MatrixByPass;
+		private static readonly Func<Matrix4x4, Matrix4x4> matrixBypass = MatrixBypass;
 
 		/// <summary>
 		/// A <see cref="float"/> bypass <see cref="Func{T, TResult}"/>.
@@ -128,13 +128,13 @@ namespace TriLibCore.Utils
 		/// </summary>
 		private static readonly Dictionary<TypeKey, object> Converters = new Dictionary<TypeKey, object>
 		{
-			{new TypeKey(typeof(Vector2), typeof(Vector2)), vector2ByPass},
-			{new TypeKey(typeof(Vector3), typeof(Vector3)), vector3ByPass},
-			{new TypeKey(typeof(Vector4), typeof(Vector4)), vector4ByPass},
-			{new TypeKey(typeof(Vector4Int), typeof(Vector4Int)), vector4IntByPass},
+			{new TypeKey(typeof(Vector2), typeof(Vector2)), vector2Bypass},
+			{new TypeKey(typeof(Vector3), typeof(Vector3)), vector3Bypass},
+			{new TypeKey(typeof(Vector4), typeof(Vector4)), vector4Bypass},
+			{new TypeKey(typeof(Vector4Int), typeof(Vector4Int)), vector4IntBypass},
 			{new TypeKey(typeof(Quaternion), typeof(Quaternion)), quaternionBypass},
 			{new TypeKey(typeof(Color), typeof(Color)), colorBypass},
-			{new TypeKey(typeof(Matrix4x4), typeof(Matrix4x4)), matrixByPass},
+			{new TypeKey(typeof(Matrix4x4), typeof(Matrix4x4)), matrixBypass},
 			{new TypeKey(typeof(float), typeof(float)), floatBypass},
 			{new TypeKey(typeof(int), typeof(int)), intBypass},
 			{new TypeKey(typeof(byte), typeof(byte)), byteBypass},
@@ -219,7 +219,7 @@ namespace TriLibCore.Utils
 		/// </summary>
 		/// <param name="other">The other <see cref="Matrix4x4"/> instance.</param>
 		/// <returns>The same value passed as input.</returns>
-		private static Matrix4x4 MatrixByPass(Matrix4x4 other)
+		private static Matrix4x4 MatrixBypass(Matrix4x4 other)
 		{
 			// Matrix4x4 is registered only for the identity pair, so converting it to any other
 			// type falls through to Convert.ChangeType.

@@ -168,18 +168,18 @@ namespace TriLibCore.Utils
 					// takes the normal of its first triangle.
 					var direction1 = (verticesData[idx1] - verticesData[idx0]).normalized;
 					var direction2 = (verticesData[idx2] - verticesData[idx0]).normalized;
-					var index2 = i / (geometryData.IsQuad ? 4 : 3);
+					var faceIndex = i / (geometryData.IsQuad ? 4 : 3);
 					// The winding idx0, idx1, idx2 decides which side the normal faces. A
 					// degenerate face gives a zero normal, which adds nothing when accumulated.
-					triangleNormals[index][index2] = Vector3.Cross(direction1, direction2).normalized;
-					AddToDictionary(idx0, index, index2);
-					AddToDictionary(idx1, index, index2);
-					AddToDictionary(idx2, index, index2);
+					triangleNormals[index][faceIndex] = Vector3.Cross(direction1, direction2).normalized;
+					AddToDictionary(idx0, index, faceIndex);
+					AddToDictionary(idx1, index, faceIndex);
+					AddToDictionary(idx2, index, faceIndex);
 					if (geometryData.IsQuad)
 					{
 						// The fourth quad corner shares the face normal computed from the first
 						// three corners.
-						AddToDictionary(faceIndices[i + 3], index, index2);
+						AddToDictionary(faceIndices[i + 3], index, faceIndex);
 					}
 				}
 			}
@@ -192,7 +192,7 @@ namespace TriLibCore.Utils
 				for (var i = 0; i < vertexEntries.Count; i++)
 				{
 					var vertexEntry = vertexEntries[i];
-					Vector3 normalAcumulator = default;
+					Vector3 normalAccumulator = default;
 					for (var j = 0; j < vertexEntries.Count; j++)
 					{
 						// Checked inside the inner loop so cancellation is still noticed while
@@ -205,7 +205,7 @@ namespace TriLibCore.Utils
 						// so they are always added regardless of angle.
 						if (vertexEntry.VertexIndex == otherVertexEntry.VertexIndex)
 						{
-							normalAcumulator += triangleNormals[otherVertexEntry.MeshIndex][otherVertexEntry.ElementIndex];
+							normalAccumulator += triangleNormals[otherVertexEntry.MeshIndex][otherVertexEntry.ElementIndex];
 						}
 						else
 						{
@@ -217,13 +217,13 @@ namespace TriLibCore.Utils
 							// edges sharp.
 							if (cosAngle >= cosThreshold)
 							{
-								normalAcumulator += triangleNormals[otherVertexEntry.MeshIndex][otherVertexEntry.ElementIndex];
+								normalAccumulator += triangleNormals[otherVertexEntry.MeshIndex][otherVertexEntry.ElementIndex];
 							}
 						}
 					}
 					// A vertex with several entries is written once per entry, so the value
 					// computed for its last entry in the group is the one kept.
-					normals[vertexEntry.VertexIndex] = normalAcumulator.normalized;
+					normals[vertexEntry.VertexIndex] = normalAccumulator.normalized;
 				}
 			}
 			return normals;
@@ -265,25 +265,24 @@ namespace TriLibCore.Utils
 				triangleNormals[index] = new Vector3[geometryData.IsQuad ? faceIndices.Count / 4 : faceIndices.Count / 3];
 				for (var i = 0; i < faceIndices.Count; i += geometryData.IsQuad ? 4 : 3)
 				{
-					var face = faceIndices;
-					var idx0 = face[i];
-					var idx1 = face[i + 1];
-					var idx2 = face[i + 2];
+					var idx0 = faceIndices[i];
+					var idx1 = faceIndices[i + 1];
+					var idx2 = faceIndices[i + 2];
 					var position0 = verticesData[idx0].GetPosition(geometryGroup);
 					var position1 = verticesData[idx1].GetPosition(geometryGroup);
 					var position2 = verticesData[idx2].GetPosition(geometryGroup);
 					var direction1 = (position1 - position0).normalized;
 					var direction2 = (position2 - position0).normalized;
-					var index2 = i / (geometryData.IsQuad ? 4 : 3);
+					var faceIndex = i / (geometryData.IsQuad ? 4 : 3);
 					// A degenerate face yields a zero normal here too, and it adds nothing to the
 					// sums.
-					triangleNormals[index][index2] = Vector3.Cross(direction1, direction2).normalized;
-					AddToDictionary(idx0, index, index2);
-					AddToDictionary(idx1, index, index2);
-					AddToDictionary(idx2, index, index2);
+					triangleNormals[index][faceIndex] = Vector3.Cross(direction1, direction2).normalized;
+					AddToDictionary(idx0, index, faceIndex);
+					AddToDictionary(idx1, index, faceIndex);
+					AddToDictionary(idx2, index, faceIndex);
 					if (geometryData.IsQuad)
 					{
-						AddToDictionary(face[i + 3], index, index2);
+						AddToDictionary(faceIndices[i + 3], index, faceIndex);
 					}
 				}
 			}
@@ -293,7 +292,7 @@ namespace TriLibCore.Utils
 				for (var i = 0; i < vertexEntries.Count; i++)
 				{
 					var vertexEntry = vertexEntries[i];
-					Vector3 normalAcumulator = default;
+					Vector3 normalAccumulator = default;
 					for (var j = 0; j < vertexEntries.Count; j++)
 					{
 						assetLoaderContext.CancellationToken.ThrowIfCancellationRequested();
@@ -302,7 +301,7 @@ namespace TriLibCore.Utils
 						var otherVertexEntry = vertexEntries[j];
 						if (vertexEntry.VertexIndex == otherVertexEntry.VertexIndex)
 						{
-							normalAcumulator += triangleNormals[otherVertexEntry.MeshIndex][otherVertexEntry.ElementIndex];
+							normalAccumulator += triangleNormals[otherVertexEntry.MeshIndex][otherVertexEntry.ElementIndex];
 						}
 						else
 						{
@@ -311,14 +310,14 @@ namespace TriLibCore.Utils
 							var cosAngle = Vector3.Dot(normalA, normalB);
 							if (cosAngle >= cosThreshold)
 							{
-								normalAcumulator += triangleNormals[otherVertexEntry.MeshIndex][otherVertexEntry.ElementIndex];
+								normalAccumulator += triangleNormals[otherVertexEntry.MeshIndex][otherVertexEntry.ElementIndex];
 							}
 						}
 					}
 					// If T is a value type this is a copy, so it must be stored back or the new
 					// normal is lost.
 					var vertexData = verticesData[vertexEntry.VertexIndex];
-					vertexData.SetNormal(normalAcumulator.normalized, geometryGroup);
+					vertexData.SetNormal(normalAccumulator.normalized, geometryGroup);
 					verticesData[vertexEntry.VertexIndex] = vertexData;
 				}
 			}

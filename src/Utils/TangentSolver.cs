@@ -46,19 +46,19 @@ namespace TriLibCore.Utils
 					var v1 = vertices[index1];
 					var v2 = vertices[index2];
 					var v3 = vertices[index3];
-					var uV1 = verticesData[index1].GetUV1(geometryGroup);
-					var uV2 = verticesData[index2].GetUV1(geometryGroup);
-					var uV3 = verticesData[index3].GetUV1(geometryGroup);
+					var uv1 = verticesData[index1].GetUV1(geometryGroup);
+					var uv2 = verticesData[index2].GetUV1(geometryGroup);
+					var uv3 = verticesData[index3].GetUV1(geometryGroup);
 					var x1 = v2.x - v1.x;
 					var x2 = v3.x - v1.x;
 					var y1 = v2.y - v1.y;
 					var y2 = v3.y - v1.y;
 					var z1 = v2.z - v1.z;
 					var z2 = v3.z - v1.z;
-					var s1 = uV2.x - uV1.x;
-					var s2 = uV3.x - uV1.x;
-					var t1 = uV2.y - uV1.y;
-					var t2 = uV3.y - uV1.y;
+					var s1 = uv2.x - uv1.x;
+					var s2 = uv3.x - uv1.x;
+					var t1 = uv2.y - uv1.y;
+					var t2 = uv3.y - uv1.y;
 					// This is the inverse determinant of the face's UV edge matrix. With UV edges
 					// (1,0) and (0,1), d is 1, sum equals the first position edge and sum2 equals
 					// the second.
@@ -83,11 +83,7 @@ namespace TriLibCore.Utils
 				// This removes the normal's component from the tangent and normalizes it. Only t
 				// is kept, and the normals array is left unchanged.
 				Vector3.OrthoNormalize(ref n, ref t);
-				var tangent = tangents[i];
-				tangent.x = t.x;
-				tangent.y = t.y;
-				tangent.z = t.z;
-				tangents[i] = tangent;
+				tangents[i] = t;
 				// Checked once per vertex so long meshes can be cancelled partway through.
 				assetLoaderContext.CancellationToken.ThrowIfCancellationRequested();
 			}
